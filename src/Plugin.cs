@@ -67,6 +67,9 @@ namespace Pelsavex.SkillsToPayBills
             // Config must be bound first, because the skills below read their gain and loss values
             // from it.
             SkillsConfig.Bind(Config);
+            // Vitality reads its settings only when it is applied, so a changed setting is applied
+            // to every player at once.
+            Config.SettingChanged += (sender, args) => VitalityLayer.ApplyAllPlayers();
 
             // Jotunn keys each skill on its identifier, so changing one registers a new skill and
             // existing levels no longer apply. Vitality and Constitution use a fixed step of 1
