@@ -24,14 +24,7 @@ namespace Jotunn.Utils
     [AttributeUsage(AttributeTargets.Class)]
     public class NetworkCompatibilityAttribute : Attribute
     {
-        public CompatibilityLevel EnforceModOnClients { get; }
-        public VersionStrictness EnforceSameVersion { get; }
-
-        public NetworkCompatibilityAttribute(CompatibilityLevel enforceMod, VersionStrictness enforceVersion)
-        {
-            EnforceModOnClients = enforceMod;
-            EnforceSameVersion = enforceVersion;
-        }
+        public NetworkCompatibilityAttribute(CompatibilityLevel enforceMod, VersionStrictness enforceVersion) { }
     }
 }
 
@@ -48,15 +41,13 @@ namespace Jotunn.Configs
 
 namespace Jotunn.Entities
 {
-    // A registered skill: its config and the definition every Skills gets.
+    // A registered skill: the definition every Skills gets.
     public class CustomSkill
     {
-        public SkillConfig SkillConfig { get; }
         public Skills.SkillDef SkillDef { get; }
 
         public CustomSkill(SkillConfig skillConfig, Skills.SkillType type)
         {
-            SkillConfig = skillConfig;
             SkillDef = new Skills.SkillDef { m_skill = type, m_description = skillConfig.Description, m_increseStep = skillConfig.IncreaseStep };
         }
     }

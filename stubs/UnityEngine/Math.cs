@@ -47,8 +47,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static System.Random s_random = new System.Random();
-        public static void InitState(int seed) => s_random = new System.Random(seed);
+        private static readonly System.Random s_random = new System.Random();
         public static float value => (float)s_random.NextDouble();
         public static float Range(float minInclusive, float maxInclusive) => minInclusive + value * (maxInclusive - minInclusive);
         public static int Range(int minInclusive, int maxExclusive) => s_random.Next(minInclusive, maxExclusive);
@@ -60,7 +59,7 @@ namespace UnityEngine
         public static float deltaTime { get; set; } = 0.02f;
     }
 
-    public enum KeyCode { None, T, LeftShift, LeftControl }
+    public enum KeyCode { T, LeftShift, LeftControl }
 
     public static class Input
     {

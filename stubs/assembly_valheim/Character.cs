@@ -248,5 +248,5 @@ public class SE_Stats : StatusEffect
 
 public class MessageHud : MonoBehaviour
 {
-    public enum MessageType { TopLeft = 1, Center = 2 }
+    public enum MessageType { Center }
 }

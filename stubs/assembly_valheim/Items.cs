@@ -12,7 +12,7 @@ public class ItemDrop : MonoBehaviour
     {
         public enum ItemType
         {
-            None, Material, Consumable, OneHandedWeapon, Bow, Shield, Helmet, Chest, Legs, Hands,
+            None, Consumable, OneHandedWeapon, Bow, Shield, Helmet, Chest, Legs, Hands,
             TwoHandedWeapon, Shoulder, TwoHandedWeaponLeft
         }
 

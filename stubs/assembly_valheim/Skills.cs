@@ -46,7 +46,7 @@ public class Skills : MonoBehaviour
             return true;
         }
 
-        public float GetNextLevelRequirement() => (float)Math.Pow(m_level + 1f, 1.5) * 0.5f + 0.5f;
+        private float GetNextLevelRequirement() => (float)Math.Pow(m_level + 1f, 1.5) * 0.5f + 0.5f;
     }
 
     public List<SkillDef> m_skills = new List<SkillDef>();

@@ -97,6 +97,16 @@ public class DropTable
         foreach (GameObject item in GetDropList())
             Object.Instantiate(item, position, Quaternion.identity);
     }
+
+    // Takes the damage from the object's health; with none left it drops the items and is gone.
+    internal void Damage(Component owner, ref float health, float damage)
+    {
+        if (health <= 0f) return;
+        health -= damage;
+        if (health > 0f) return;
+        Drop(owner.transform.position);
+        Object.Destroy(owner.gameObject);
+    }
 }
 
 public class MineRock5 : MonoBehaviour
@@ -127,11 +137,7 @@ public class Destructible : MonoBehaviour
 
     public void Damage(HitData hit)
     {
-        if (m_health <= 0f) return;
-        m_health -= hit.m_damage.m_pickaxe + hit.m_damage.m_chop;
-        if (m_health > 0f) return;
-        m_dropWhenDestroyed.Drop(transform.position);
-        Object.Destroy(gameObject);
+        m_dropWhenDestroyed.Damage(this, ref m_health, hit.m_damage.m_pickaxe + hit.m_damage.m_chop);
     }
 }
 
@@ -144,11 +150,7 @@ public class TreeBase : MonoBehaviour
     // A tool below the tree's tier does nothing.
     public void Damage(HitData hit)
     {
-        if (hit.m_toolTier < m_minToolTier || m_health <= 0f) return;
-        m_health -= hit.m_damage.m_chop;
-        if (m_health > 0f) return;
-        m_dropWhenDestroyed.Drop(transform.position);
-        Object.Destroy(gameObject);
+        if (hit.m_toolTier >= m_minToolTier) m_dropWhenDestroyed.Damage(this, ref m_health, hit.m_damage.m_chop);
     }
 }
 
@@ -160,11 +162,7 @@ public class TreeLog : MonoBehaviour
 
     public void Damage(HitData hit)
     {
-        if (hit.m_toolTier < m_minToolTier || m_health <= 0f) return;
-        m_health -= hit.m_damage.m_chop;
-        if (m_health > 0f) return;
-        m_dropWhenDestroyed.Drop(transform.position);
-        Object.Destroy(gameObject);
+        if (hit.m_toolTier >= m_minToolTier) m_dropWhenDestroyed.Damage(this, ref m_health, hit.m_damage.m_chop);
     }
 }
 
@@ -196,7 +194,7 @@ public class Piece : MonoBehaviour { }
 public class Heightmap : MonoBehaviour
 {
     [Flags]
-    public enum Biome { None = 0, Meadows = 1, Swamp = 2, Mountain = 4, BlackForest = 8, Plains = 16 }
+    public enum Biome { Meadows = 1, Mountain = 2 }
 
     // The host sets the biome of the world around the player.
     public static Biome s_biome = Biome.Meadows;
