@@ -21,7 +21,6 @@ namespace UnityEngine
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-        public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
     }
 
     public struct Quaternion
@@ -82,9 +81,8 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 linearVelocity;
-        public float mass = 1f;
 
-        // An impulse changes the velocity at once, by the force over the mass.
-        public void AddForce(Vector3 force, ForceMode mode) => linearVelocity += force / mass;
+        // An impulse changes the velocity at once; the body's mass is 1.
+        public void AddForce(Vector3 force, ForceMode mode) => linearVelocity += force;
     }
 }

@@ -23,19 +23,17 @@ namespace UnityEngine
         public static void Destroy(Object obj)
         {
             if (obj is GameObject go) Live.Remove(go);
-            else if (obj is Component c && c.gameObject != null) c.gameObject.m_components.Remove(c);
         }
 
         // Copies the original's GameObject with its components, then wakes the copies.
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+        public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation)
         {
-            GameObject source = original as GameObject ?? ((Component)(Object)original).gameObject;
-            GameObject copy = new GameObject(source.name + "(Clone)") { layer = source.layer };
+            GameObject copy = new GameObject(original.name + "(Clone)") { layer = original.layer };
             copy.transform.position = position;
-            copy.transform.forward = source.transform.forward;
-            List<Component> copies = source.m_components.Where(c => !(c is Transform)).Select(c => copy.Attach(c.Copy())).ToList();
+            copy.transform.forward = original.transform.forward;
+            List<Component> copies = original.m_components.Where(c => !(c is Transform)).Select(c => copy.Attach(c.Copy())).ToList();
             foreach (Component c in copies) Component.Wake(c);
-            return original is GameObject ? (T)(Object)copy : (T)(Object)copy.m_components.First(c => c.GetType() == original.GetType());
+            return copy;
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object =>
