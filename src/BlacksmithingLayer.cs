@@ -92,11 +92,12 @@ namespace Pelsavex.SkillsToPayBills
         [HarmonyPatch(typeof(InventoryGui), "DoCrafting")]
         private static class CraftXp
         {
-            private static void Prefix(InventoryGui __instance)
+            private static void Prefix(InventoryGui __instance, out ItemDrop.ItemData __state)
             {
+                __state = null;
                 if (__instance.m_craftRecipe == null || Player.m_localPlayer == null) return;
-                // Runs before DoCrafting, so the stamp goes on the recipe's item data ahead of the
-                // craft.
+                // Runs before DoCrafting, so the stamp goes on the recipe's item data, which the
+                // craft copies, and on the item an upgrade keeps. Postfix takes it off the recipe.
                 ItemDrop.ItemData crafted = __instance.m_craftRecipe.m_item.m_itemData;
                 if (!IsGear(crafted.m_shared)) return;
 
@@ -105,6 +106,10 @@ namespace Pelsavex.SkillsToPayBills
                 // Stored as text because m_customData maps strings to strings. Durability parses
                 // it back.
                 crafted.m_customData[Key] = level.ToString();
+                __state = crafted;
+                ItemDrop.ItemData upgraded = __instance.m_craftUpgradeItem;
+                if (upgraded != null && upgraded.m_customData == null) upgraded.m_customData = new Dictionary<string, string>();
+                if (upgraded != null) upgraded.m_customData[Key] = level.ToString();
 
                 // XP falls with how often this item has been crafted, floored at zero;
                 // the first craft earns a bonus.
@@ -120,6 +125,11 @@ namespace Pelsavex.SkillsToPayBills
                 if (itemCrafts <= 0f)
                     xp += SkillsConfig.FirstCraftBonus.Value;
                 Player.m_localPlayer.RaiseSkill(Plugin.BlacksmithingSkill, xp);
+            }
+
+            private static void Postfix(ItemDrop.ItemData __state)
+            {
+                __state?.m_customData.Remove(Key);
             }
         }
 

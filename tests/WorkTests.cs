@@ -98,7 +98,12 @@ namespace Pelsavex.SkillsToPayBills.Tests
             Assert.Equal(100f * 1.35f, sword.GetMaxDurability(1), 3);
             // (15 + 75 first-craft bonus) × step 0.2, then 15 × (1 − 1 / 5 × 0.5) × 0.2.
             Assert.Equal(18f, blacksmithing.m_accumulator, 3);
+            Assert.False(gui.m_craftRecipe.m_item.m_itemData.m_customData.ContainsKey("stp_bs"));
+            blacksmithing.m_level = 40f;
+            gui.m_craftUpgradeItem = sword;
             gui.DoCrafting(smith);
+            gui.m_craftUpgradeItem = null;
+            Assert.Equal("40", sword.m_customData["stp_bs"]);
             Assert.Equal(18f + 2.7f, blacksmithing.m_accumulator, 3);
 
             sword.m_durability = 10f;

@@ -88,6 +88,7 @@ public class InventoryGui : MonoBehaviour
     public static InventoryGui instance;
     public RecipeDataPair m_selectedRecipe;
     public Recipe m_craftRecipe;
+    public ItemDrop.ItemData m_craftUpgradeItem;
     public float m_craftTimer = -1f;
     public float m_craftDuration = 2f;
 
@@ -103,11 +104,13 @@ public class InventoryGui : MonoBehaviour
         DoCrafting(player);
     }
 
+    // An upgrade raises the chosen item's quality in place; a craft adds a copy of the recipe's item.
     public void DoCrafting(Player player)
     {
-        ItemDrop.ItemData item = m_craftRecipe.m_item.m_itemData.Clone();
+        ItemDrop.ItemData item = m_craftUpgradeItem ?? m_craftRecipe.m_item.m_itemData.Clone();
+        if (m_craftUpgradeItem != null) item.m_quality++;
+        else player.GetInventory().AddItem(item);
         item.m_durability = item.GetMaxDurability(item.m_quality);
-        player.GetInventory().AddItem(item);
         Dictionary<string, float> crafts = Game.instance.m_playerProfile.m_playerStats[0].m_itemCraftStats;
         crafts.TryGetValue(item.m_shared.m_name, out float count);
         crafts[item.m_shared.m_name] = count + 1f;
