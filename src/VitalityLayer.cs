@@ -7,8 +7,8 @@ namespace Pelsavex.SkillsToPayBills
 {
     /// <summary>
     /// Applies the Vitality skill. Each stat is rebuilt from base values captured once, so calling
-    /// Apply repeatedly never stacks bonuses. The computed bonuses live in statics that the patches
-    /// below read for every player.
+    /// Apply repeatedly never stacks bonuses. The computed bonuses live in statics that hold the
+    /// local player's values, which the patches below read.
     /// </summary>
     internal static class VitalityLayer
     {
@@ -36,8 +36,8 @@ namespace Pelsavex.SkillsToPayBills
             if (player == null) return;
             if (!captured) Capture(player);
 
-            // These statics hold only one player's values. After ApplyAllPlayers, they reflect the
-            // last player in the list.
+            // These statics hold one player's values, so another player's Apply ends by applying
+            // the local player again.
             skillFactor   = player.GetSkillFactor(Plugin.VitalitySkill);
             walkBonus     = skillFactor * SkillsConfig.VitWalkSpeed.Value / 100f;
             runBonus      = skillFactor * SkillsConfig.VitRunSpeed.Value / 100f;
@@ -67,6 +67,7 @@ namespace Pelsavex.SkillsToPayBills
             player.m_staminaRegenDelay        = baseStaminaDelay * (1 - skillFactor * SkillsConfig.VitStaminaDelay.Value / 100f);
             player.m_swimSpeed                = baseSwimSpeed    * (1 + skillFactor * SkillsConfig.VitSwimSpeed.Value / 100f);
             player.m_swimTurnSpeed            = baseSwimTurn     * (1 + skillFactor * SkillsConfig.VitSwimSpeed.Value / 100f);
+            if (player != Player.m_localPlayer) Apply(Player.m_localPlayer);
         }
 
         private static void Capture(Player player)

@@ -42,8 +42,13 @@ namespace Pelsavex.SkillsToPayBills.Tests
             rock.DamageArea(0, World.Hit(player, Skills.SkillType.Pickaxes, 10f));
             Assert.Equal(100f - 10f * 1.125f, rock.m_hitAreas[0].m_health, 3);
 
+            // Another player, at Vitality 0, joins after the local one.
+            new GameObject("Player").AddComponent<Skills>().gameObject.AddComponent<Player>();
             using (World.Set(SkillsConfig.VitCarry, 800f))
+            {
                 Assert.Equal(300f + 0.5f * 800f, player.m_maxCarryWeight, 3);
+                Assert.Equal(1f + 0.5f * 0.125f, player.GetJogSpeedFactor(), 3);
+            }
         }
 
         [Fact]
