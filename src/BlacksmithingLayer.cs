@@ -108,8 +108,11 @@ namespace Pelsavex.SkillsToPayBills
                 crafted.m_customData[Key] = level.ToString();
                 __state = crafted;
                 ItemDrop.ItemData upgraded = __instance.m_craftUpgradeItem;
-                if (upgraded != null && upgraded.m_customData == null) upgraded.m_customData = new Dictionary<string, string>();
-                if (upgraded != null) upgraded.m_customData[Key] = level.ToString();
+                if (upgraded != null)
+                {
+                    if (upgraded.m_customData == null) upgraded.m_customData = new Dictionary<string, string>();
+                    upgraded.m_customData[Key] = level.ToString();
+                }
 
                 // XP falls with how often this item has been crafted, floored at zero;
                 // the first craft earns a bonus.
