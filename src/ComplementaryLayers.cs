@@ -70,10 +70,10 @@ namespace Pelsavex.SkillsToPayBills
         }
     }
 
-    // Farming 106
+    // Farming
     internal static class FarmingLayer
     {
-        private const Skills.SkillType FarmingSkill = (Skills.SkillType)106;
+        private const Skills.SkillType FarmingSkill = Skills.SkillType.Farming;
 
         internal static bool Planting;
         internal static float GrowSkill;
