@@ -188,7 +188,7 @@ namespace Pelsavex.SkillsToPayBills
             private static void Prefix(Character __instance, ref float ___m_maxAirAltitude, bool ___m_groundContact)
             {
                 if (!___m_groundContact || !(__instance is Player)) return;
-                float fallDistance = ___m_maxAirAltitude - ((Component)__instance).transform.position.y;
+                float fallDistance = ___m_maxAirAltitude - __instance.transform.position.y;
                 if (fallDistance > 4f)
                     ___m_maxAirAltitude -= fallDistance * fallReduce;
             }
