@@ -100,7 +100,7 @@ namespace Pelsavex.SkillsToPayBills
         }
 
         // Past ForagingRespawnDisplay, the hover text shows the time left until respawn.
-        [HarmonyPatch(typeof(global::Pickable), "GetHoverText")]
+        [HarmonyPatch(typeof(Pickable), "GetHoverText")]
         private static class Hover
         {
             private static void Postfix(Pickable __instance, ref string __result)
