@@ -82,7 +82,7 @@ namespace Pelsavex.SkillsToPayBills
                 if (foodUpdate >= 1500 || __instance.m_foods.Count == 0) return; // leave this tick untouched
                 // The counter is incremented before the modulo test, so updates 50, 100 … 1500
                 // bank, giving 30 passes per run.
-                if ((foodUpdate += 1) % 50 != 0) return;
+                if (++foodUpdate % 50 != 0) return;
                 foreach (Player.Food food in __instance.m_foods)
                 {
                     ItemDrop.ItemData item = food.m_item;
